@@ -94,7 +94,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Models
         /// here, so it stays null after deserialization.
         /// </summary>
         [JsonConstructor]
-        private Request(int? invoiceNo, string traderInvoiceNo, decimal? totalAmount, double? totalTaxableAmount, double? totalTaxAmount, PaymentTypeCode paymentType, SalesTypeCode salesTypeCode, ReceiptTypeCode receiptTypeCode, SalesStatusCode salesStatusCode, string salesDate, string currency, string internalData, string signature, string scdcId, string scuReceiptDate, int? scuReceiptNo, string invoiceVerificationUrl, int? exchangeRate, List<SalesItem> salesItems, string customerPin, string customerName)
+        private Request(int? invoiceNo, string traderInvoiceNo, decimal? totalAmount, double? totalTaxableAmount, double? totalTaxAmount, PaymentTypeCode paymentType, SalesTypeCode salesTypeCode, ReceiptTypeCode receiptTypeCode, SalesStatusCode salesStatusCode, string salesDate, string currency, string internalData, string signature, string scdcId, string scuReceiptDate, int? scuReceiptNo, string invoiceVerificationUrl, decimal? exchangeRate, List<SalesItem> salesItems, string customerPin, string customerName)
         {
             TraderInvoiceNo = traderInvoiceNo;
             TotalAmount = totalAmount;
@@ -151,7 +151,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Models
             var sellRequest = SalesItem.CreateFoSells(chequeTask.Sales, pluginContext);
             var paymentType = GetPaymentType(chequeTask);
             var currency = pluginContext.Operation.GetHostRestaurant().Currency.IsoName;
-            var receiptTypeCode = chequeTask.IsRefund ? ReceiptTypeCode.Refund : ReceiptTypeCode.Normal;
+            var receiptTypeCode = chequeTask.IsRefund ? ReceiptTypeCode.Credit_Note : ReceiptTypeCode.Sale;
 
             // Only refunds carry the original invoice number, read from plugin custom data stored
             // under the order's return key; if nothing is stored it stays null and is omitted.

@@ -22,7 +22,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Models
         [JsonConstructor]
         private SalesItem(
             ItemTypeCode itemTypeCode,
-            int initialStock,
+            long initialStock,
             string pkgUnitCode,
             string qtyUnitCode,
             string orgCountryCode,
@@ -31,7 +31,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Models
             int? pkg,
             decimal? unitPrice,
             decimal? amount,
-            int? discountAmount,
+            decimal? discountAmount,
             int? itemSeq,
             string itemClassCode,
             string taxCode,
@@ -259,8 +259,8 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Models
                       productCode.GetCode(s.Code ?? string.Empty),
                       (double)s.Amount.GetValueOrDefault(1),
                       pkg: 0,
-                      salesWithoutTouristTax,
                       priceWithoutTouristTax,
+                      salesWithoutTouristTax,
                       s.DiscountSum ?? 0,
                       s.TaxId));
             }

@@ -6,7 +6,6 @@ using Resto.Front.Api.ETimsFiscalPlugin.Extension;
 using Resto.Front.Api.ETimsFiscalPlugin.Interfaces;
 using Resto.Front.Api.ETimsFiscalPlugin.Service.CashRegisters;
 using Resto.Front.Api.ETimsFiscalPlugin.Service.Project;
-using Resto.Front.Api.ETimsFiscalPlugin.Service.Tracing;
 
 namespace Resto.Front.Api.ETimsFiscalPlugin.Service.CashRegisterFactories
 {

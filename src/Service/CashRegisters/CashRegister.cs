@@ -177,7 +177,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.CashRegisters
                     new System.Xml.Linq.XElement("pair",
                         new System.Xml.Linq.XAttribute("left", amountLabel),
                         new System.Xml.Linq.XAttribute("right", sumStr)),
-                    new System.Xml.Linq.XElement("center", Resources.Language.AllSumsInCurrency),
+                    new System.Xml.Linq.XElement("center", string.Format(Resources.Language.AllSumsInCurrency, restaurant.Currency.IsoName)),
                     new System.Xml.Linq.XElement("center", Resources.Language.ThankYouMessage));
 
             _log.FinishMethod("document", document);
@@ -217,7 +217,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.CashRegisters
             // request.
             var customerPinData = _customerPinData.GetCustomerPinData(chequeTask.OrderId); 
 
-            var request = Request.Create(invoiceNo: invoiceNo, chequeTask: chequeTask, SalesTypeCode.Normal, SalesStatusCode.WaitForApproval, _pluginContextWrapper, context, customerPinData.CustomerPin, customerPinData.CustomerName);
+            var request = Request.Create(invoiceNumber: invoiceNo, chequeTask: chequeTask, SalesTypeCode.Normal, SalesStatusCode.WaitForApproval, _pluginContextWrapper, context, customerPinData.CustomerPin, customerPinData.CustomerName);
             // Blocks on the HTTP task with .Result; a transport failure surfaces as an
             // AggregateException here rather than as a PaymentActionFailedException.
             var response = _eTimsFiscalHttpClient.SendData<Request, PaymentResponse>(request, SendType.Sale).Result;

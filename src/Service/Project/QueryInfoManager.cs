@@ -111,7 +111,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.Project
         /// <summary>
         /// Asks the cashier for an order number and reprints the receipt document stored for it.
         /// Input that is not an integer, or an order with no stored document, returns a localized
-        /// message followed by the input or number instead of printing.
+        /// message naming the input or followed by the number instead of printing.
         /// </summary>
         private string PrintReceipt()
         {
@@ -126,7 +126,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.Project
             else
             {
                 _log.DebugWarn("Failed to parse order number from input", input);
-                return $"{Language.FailedToParseOrderNumberFromInput}{input}";
+                return string.Format(Language.FailedToParseOrderNumberFromInput, input);
             }
 
             // The key must match the one used when the document was stored, which is built by

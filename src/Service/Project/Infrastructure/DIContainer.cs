@@ -35,7 +35,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.Project.Infrastructure
 			Services.StartHost();
 		}
 
-		private void RegisterServices(IServiceCollection services)
+		internal static void RegisterServices(IServiceCollection services)
 		{
 			services.AddSingleton<IPluginCashRegisterSettings, PluginCashRegisterSettings>();
 			services.AddSingleton<ICustomerPinDataMemoryCache, CustomerPinDataMemoryCache>();
