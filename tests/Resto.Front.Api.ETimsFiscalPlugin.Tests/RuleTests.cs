@@ -97,7 +97,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Tests
         }
 
         [Fact]
-        public void ClientAnswersAnErrorWhenTheBodyIsNotJson()
+        public async Task ClientAnswersAnErrorWhenTheBodyIsNotJson()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -115,7 +115,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Tests
             using (var plugin = new PluginUnderTest($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}"))
             {
                 var response = Get(plugin);
-                answer.Wait();
+                await answer;
                 listener.Stop();
 
                 Assert.Equal(HttpStatusCode.InternalServerError, response.Status);
