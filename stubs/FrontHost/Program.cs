@@ -75,14 +75,14 @@ namespace FrontHost
             };
         }
 
-        /// <summary>Starts the plugin, runs one sale if it registered its device, and stops it; returns what it posted.</summary>
+        /// <summary>Starts the plugin, runs one sale if it started and registered its device, and stops it; returns what it posted.</summary>
         public string[] Run(string serviceUrl, out bool isShutDown)
         {
             var host = new HostServices();
             var plugin = new global::Resto.Front.Api.ETimsFiscalPlugin.ETimsFiscalPlugin();
             var factory = host.Operations.CashRegisterFactories.FirstOrDefault();
             var processor = host.Operations.ChequeTaskProcessors.FirstOrDefault();
-            if (factory != null && processor != null)
+            if (!host.IsShutDown && factory != null && processor != null)
             {
                 var pointOfSale = new PointOfSale { Id = Guid.NewGuid() };
                 host.Operations.PointsOfSale.Add(pointOfSale);
