@@ -26,7 +26,7 @@ namespace FrontHost
             {
                 Console.WriteLine($"[host] tax-invoicing service replacement at {service.Url}");
                 var folder = PluginRunner.LayPlugin(AppDomain.CurrentDomain.BaseDirectory, userName, password);
-                PluginRunner.InOwnDomain(folder).Run(service.Url, out _);
+                PluginRunner.InOwnDomain(folder).Run(service.Url);
             }
         }
     }
@@ -75,8 +75,8 @@ namespace FrontHost
             };
         }
 
-        /// <summary>Starts the plugin, runs one sale if it started and registered its device, and stops it; returns what it posted.</summary>
-        public string[] Run(string serviceUrl, out bool isShutDown)
+        /// <summary>Starts the plugin, runs one sale if it started and registered its device, and stops it.</summary>
+        public void Run(string serviceUrl)
         {
             var host = new HostServices();
             var plugin = new global::Resto.Front.Api.ETimsFiscalPlugin.ETimsFiscalPlugin();
@@ -99,8 +99,6 @@ namespace FrontHost
             }
 
             plugin.Dispose();
-            isShutDown = host.IsShutDown;
-            return host.Operations.Messages.ToArray();
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Xml;
-using ETimsService;
 using FrontHost;
 using Xunit;
 
@@ -9,35 +9,45 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Tests
 {
     public class StartTests
     {
-        /// <summary>As the host starts it: in its own folder, with its own .config.</summary>
-        private static (string[] messages, bool isShutDown, XmlDocument config) Start(string password)
+        /// <summary>
+        /// Starts the plugin through the host example, in a process of its own: the host lays the
+        /// plugin into its own folder and gives it its own .config.
+        /// </summary>
+        private static (string output, XmlDocument config) Start(string password)
         {
-            var folder = PluginRunner.LayPlugin(AppDomain.CurrentDomain.BaseDirectory, "user", password);
-            string[] messages;
-            bool isShutDown;
-            using (var service = new ETimsServer(0, "user", password))
+            var folder = AppDomain.CurrentDomain.BaseDirectory;
+            var host = Path.Combine(folder, "FrontHost.exe");
+            var arguments = $"user \"{password}\"";
+            var start = Type.GetType("Mono.Runtime") != null
+                ? new ProcessStartInfo("mono", $"\"{host}\" {arguments}")
+                : new ProcessStartInfo(host, arguments);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            string output;
+            using (var process = Process.Start(start))
             {
-                messages = PluginRunner.InOwnDomain(folder).Run(service.Url, out isShutDown);
+                output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
             }
 
             var config = new XmlDocument();
-            config.Load(PluginRunner.ConfigurationFile(folder));
-            return (messages, isShutDown, config);
+            config.Load(PluginRunner.ConfigurationFile(Path.Combine(folder, "Plugins", PluginRunner.PluginName)));
+            return (output, config);
         }
 
         [Fact]
         public void EmptyPasswordStopsThePlugin()
         {
-            var (messages, isShutDown, _) = Start(string.Empty);
+            var (output, _) = Start(string.Empty);
 
-            Assert.Contains(messages, x => x.EndsWith("Password is null or empty"));
-            Assert.True(isShutDown);
+            Assert.Contains("[error] Plugin failed to start. Reinstall the plugin or contact vendor. Password is null or empty", output);
+            Assert.Contains("[host] the plugin asked to be shut down", output);
         }
 
         [Fact]
         public void CredentialsStandEncryptedAfterTheStart()
         {
-            var (_, _, config) = Start("secret");
+            var (_, config) = Start("secret");
 
             foreach (var name in new[] { "UserName", "Password" })
             {
