@@ -38,8 +38,7 @@ namespace FrontHost
         public HostLog Log { get; } = new HostLog();
         public HostOperations Operations { get; } = new HostOperations();
         public bool IsShutDown { get; private set; }
-        public Subject<(CultureInfo culture, CultureInfo uiCulture)> CultureChanges { get; } = new Subject<(CultureInfo, CultureInfo)>();
-        public IObservable<(CultureInfo culture, CultureInfo uiCulture)> CurrentCultureChanged => CultureChanges;
+        public IObservable<(CultureInfo culture, CultureInfo uiCulture)> CurrentCultureChanged { get; } = new Subject<(CultureInfo, CultureInfo)>();
 
         public string GetDataStorageDirectoryPath() => Path.Combine(Path.GetTempPath(), "FrontHost");
     }
