@@ -43,27 +43,22 @@ namespace FrontHost
         public string GetDataStorageDirectoryPath() => Path.Combine(Path.GetTempPath(), "FrontHost");
     }
 
-    /// <summary>Keeps every line; prints warnings and errors.</summary>
+    /// <summary>Prints warnings and errors.</summary>
     public sealed class HostLog : ILog
     {
-        public List<string> Lines { get; } = new List<string>();
-
-        public void Info(string message) => Lines.Add(message);
+        public void Info(string message)
+        {
+        }
 
         public void Warn(string message) => Write("warn", message);
 
         public void Error(string message) => Write("error", message);
 
-        private void Write(string level, string message)
-        {
-            Lines.Add(message);
-            Console.WriteLine($"[log {level}] {message.Split('\n')[0]}");
-        }
+        private static void Write(string level, string message) => Console.WriteLine($"[log {level}] {message.Split('\n')[0]}");
     }
 
     public sealed class HostOperations : IOperationService
     {
-        public List<string> Messages { get; } = new List<string>();
         public List<(string printer, Document document)> Printed { get; } = new List<(string, Document)>();
         public Dictionary<string, string> CustomData { get; } = new Dictionary<string, string>();
         public List<IProduct> Products { get; } = new List<IProduct>();
@@ -76,15 +71,9 @@ namespace FrontHost
         public Terminal Terminal { get; } = new Terminal { Id = Guid.NewGuid(), Culture = CultureInfo.InvariantCulture, UICulture = CultureInfo.InvariantCulture };
         public Printer ReportPrinter { get; } = new Printer { Name = "report printer" };
 
-        public void AddNotificationMessage(string message, string source, TimeSpan timeout) => Post("notification", message);
+        public void AddNotificationMessage(string message, string source, TimeSpan timeout) => Console.WriteLine($"[notification] {message}");
 
-        public void AddErrorMessage(string message, string source, TimeSpan timeout) => Post("error", message);
-
-        private void Post(string kind, string message)
-        {
-            Messages.Add(message);
-            Console.WriteLine($"[{kind}] {message}");
-        }
+        public void AddErrorMessage(string message, string source, TimeSpan timeout) => Console.WriteLine($"[error] {message}");
 
         public void AddOrUpdateCustomData(string key, string value) => CustomData[key] = value;
 
