@@ -7,6 +7,7 @@ using Resto.Front.Api.Data.Device.Tasks;
 using Resto.Front.Api.ETimsFiscalPlugin.Interfaces;
 using Resto.Front.Api.ETimsFiscalPlugin.Properties;
 using Resto.Front.Api.ETimsFiscalPlugin.Resources;
+using Resto.Front.Api.ETimsFiscalPlugin.Service.Project.Infrastructure;
 using Xunit;
 
 namespace Resto.Front.Api.ETimsFiscalPlugin.Tests
@@ -48,6 +49,22 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Tests
                 plugin.CashRegister.RemoveDevice();
                 Assert.Equal(State.PERMANENTLY_FAILED, plugin.CashRegister.GetDeviceInfo().State);
                 Assert.Same(firstInvoice, plugin.CashRegister.GetDeviceInfo().Settings.Settings.Single(x => x.Name == firstInvoice.Name));
+            }
+        }
+
+        [Fact]
+        public void StorageOpensTheDatabaseThroughTheSqlServerCompactProvider()
+        {
+            new FrontHost.HostServices();
+            var services = new ServiceCollection();
+            DIContainer.RegisterServices(services);
+            using (var provider = services.BuildServiceProvider())
+            {
+                var storage = provider.GetRequiredService<IStorage>();
+
+                // SQL Server Compact is not registered on this machine: the failure names its provider.
+                var error = Assert.ThrowsAny<ArgumentException>(() => storage.SetInvoiceNumber(5));
+                Assert.Contains("System.Data.SqlServerCe.4.0", error.Message);
             }
         }
 
