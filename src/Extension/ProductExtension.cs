@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Resto.Front.Api.Data.Assortment;
 
@@ -32,9 +33,8 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Extension
             }
 
             decimal touristTax;
-            // Parsing uses the current culture, so "2,5" or "2.5" may be rejected depending on the
-            // machine locale.
-            if (decimal.TryParse(match.Groups[_indexOfTouristTax].Value, out touristTax))
+            // Either mark is the decimal point, whatever the machine locale: "2,5" and "2.5" give 2.5.
+            if (decimal.TryParse(match.Groups[_indexOfTouristTax].Value.Replace(',', '.'), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out touristTax))
             {
                 return touristTax;
             }

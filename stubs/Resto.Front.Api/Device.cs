@@ -110,7 +110,6 @@ namespace Resto.Front.Api.Data.Device.Tasks
         public Guid OrderId { get; set; }
         public int OrderNumber { get; set; }
         public bool IsRefund { get; set; }
-        public Guid CashierId { get; set; }
         public DateTime OperationTime { get; set; }
         public List<ChequeSale> Sales { get; set; } = new List<ChequeSale>();
         public decimal CashPayment { get; set; }

@@ -54,6 +54,8 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Tests
                 Assert.Equal(114m, line.UnitPrice);
                 Assert.Equal("B", levied.GetTaxCode());
                 Assert.Equal(2m, levied.GetTouristTax());
+                Assert.Equal(2.5m, plugin.AddProduct("Spa", "4", taxCategory: "B+2.5").GetTouristTax());
+                Assert.Equal(2.5m, plugin.AddProduct("Gym", "5", taxCategory: "B+2,5").GetTouristTax());
                 Assert.Equal("Exempt", plugin.AddProduct("Bread", "2", taxCategory: "Exempt").GetTaxCode());
                 Assert.Equal(0m, plugin.AddProduct("Tea", "3").GetTouristTax());
             }

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
+using Resto.Front.Api.Data.Device;
+using Resto.Front.Api.Data.Organization;
 using Resto.Front.Api.Data.Print;
 using Resto.Front.Api.ETimsFiscalPlugin.Interfaces;
 using Resto.Front.Api.ETimsFiscalPlugin.Models;
@@ -20,7 +22,8 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Tests
             using (var plugin = new PluginUnderTest())
             {
                 var orderId = Guid.NewGuid();
-                plugin.Sell(PluginUnderTest.Order(orderId, 7, plugin.AddProduct("Tea", "1"), 2, 100));
+                var task = PluginUnderTest.Order(orderId, 7, plugin.AddProduct("Tea", "1"), 2, 100);
+                plugin.Sell(task);
 
                 var request = plugin.LastRequest;
                 Assert.Equal("2", (string)request["traderInvoiceNo"]);
@@ -43,7 +46,27 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Tests
                 var stored = JsonConvert.DeserializeObject<Document>(plugin.Operations.CustomData[GlobalConst.GetPluginKey(7)]);
                 Assert.Equal(markup, stored.Markup.ToString());
                 Assert.Equal("2", plugin.Operations.CustomData[GlobalConst.GetPluginReturnKey(orderId)]);
+                Assert.Equal(2, ((IStorage)plugin).GetInvoiceReceiptNumberByChequeTaskId(task.Id.Value).Number);
             }
+        }
+
+        [Fact]
+        public void PointsOfSaleWithoutThisRegisterDoNotStopTheSale()
+        {
+            using (var plugin = new PluginUnderTest())
+            {
+                plugin.Operations.PointsOfSale.Clear();
+                plugin.Operations.PointsOfSale.Add(new PointOfSaleWithoutRegister());
+
+                plugin.Sell(PluginUnderTest.Order(Guid.NewGuid(), 7, plugin.AddProduct("Tea", "1"), 1, 100));
+
+                Assert.Single(plugin.Operations.Printed);
+            }
+        }
+
+        private sealed class PointOfSaleWithoutRegister : IPointOfSale
+        {
+            public ICashRegisterInfo CashRegister => null;
         }
 
         [Fact]

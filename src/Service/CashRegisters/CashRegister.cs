@@ -62,16 +62,16 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.CashRegisters
 
         private void InitializationDefaultNumberInvoice()
         {
-            // Resets the stored invoice counter to the configured start value, or to 1 when none
-            // is set, every time a device instance is created.
+            // Seeds the stored invoice counter with the configured start value, or 1 when none is
+            // set; storage adds it only above the latest number, so numbers already used stay used.
             _storage.SetInvoiceNumber((int)(_pluginCashRegister.InvoiceNoStartSetting.Value ?? 1));
         }
 
         private void DoReport(ReportType reportType)
         {
-            // Takes the register whose id matches the plugin's configured device id; if no point
-            // of sale matches, FirstOrDefault returns null and reading CashRegister throws.
-            var cashRegister =  _pluginContextWrapper.Operation.GetHostTerminalPointsOfSale().FirstOrDefault(x => x.CashRegister.Id == _pluginCashRegister.DeviceId).CashRegister;
+            // Takes the register whose id matches the plugin's configured device id, passing over
+            // points of sale without a register; if none matches, reading CashRegister throws.
+            var cashRegister =  _pluginContextWrapper.Operation.GetHostTerminalPointsOfSale().FirstOrDefault(x => x.CashRegister?.Id == _pluginCashRegister.DeviceId).CashRegister;
             // The report markup id is the enum member name, for example "X_REPORT" or "Z_REPORT".
             var document = _pluginContextWrapper.Operation.GetReportMarkupById($"{reportType}", cashRegister);
             var printerQueueRef =  _pluginContextWrapper.Operation.GetReportPrinter();
@@ -236,7 +236,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.CashRegisters
 
             // The invoice number is persisted before printing, so a print failure after this point
             // still leaves the number used.
-            var invoiceReceiptNumber = InvoiceReceiptNumber.Create(chequeTask.CashierId, invoiceNo);
+            var invoiceReceiptNumber = InvoiceReceiptNumber.Create(chequeTask.Id ?? Guid.Empty, invoiceNo);
             _storage.SaveInvoiceNumber(invoiceReceiptNumber);
 
             _log.DebugInfo($"PrintReceiptCheque({_pluginCashRegister.DeviceId}, {document})");
@@ -423,8 +423,8 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.CashRegisters
         {
             _log.StartMethod();
             _pluginCashRegister.Update(settings);
-           // Applying settings again resets the counter to the configured start value, just as the
-           // constructor does, so invoice numbering restarts from that value.
+           // Applying settings seeds the counter as the constructor does; only a start value above
+           // the latest number moves invoice numbering on to it.
            _storage.SetInvoiceNumber((int)(_pluginCashRegister.InvoiceNoStartSetting.Value ?? 1));
             _log.FinishMethod();
         }

@@ -22,9 +22,9 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.ChequeTaskProcessors
 		public BeforeDoCheckActionResult BeforeDoCheckAction(ChequeTask chequeTask, ICashRegisterInfo device, CashRegisterChequeExtensions chequeExtensions,
 			IViewManager viewManager)
 		{
-			// Looks up the point of sale whose register matches the configured device; if none
-			// matches, FirstOrDefault returns null and reading CashRegister throws.
-			var cashRegister = _pluginContextWrapper.Operation.GetHostTerminalPointsOfSale().FirstOrDefault(x => x.CashRegister.Id == _pluginCashRegisterSettings.DeviceId).CashRegister;
+			// Looks up the point of sale whose register matches the configured device; points of
+			// sale without a register are passed over, and with no match the markup gets no register.
+			var cashRegister = _pluginContextWrapper.Operation.GetHostTerminalPointsOfSale().FirstOrDefault(x => x.CashRegister?.Id == _pluginCashRegisterSettings.DeviceId)?.CashRegister;
 
 			var markup = _pluginContextWrapper.Operation.GetReceiptMarkup(chequeTask, chequeExtensions, cashRegister);
 			// Entries are keyed by cheque task id, so what happens on a repeated id is decided by

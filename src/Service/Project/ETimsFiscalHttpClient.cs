@@ -73,13 +73,13 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.Project
             // item read and item upload.
             await Task.Delay(_requestDelay);
 
-            var requests = new HttpRequestMessage(httpMethod, url);
+            using var requests = new HttpRequestMessage(httpMethod, url);
 
             try
             {
                 AddContent(request, requests);
 
-                var httpResponse = await _httpClient.SendAsync(requests);
+                using var httpResponse = await _httpClient.SendAsync(requests);
                 string responseString = await httpResponse.Content.ReadAsStringAsync();
 
                 // A non-success HTTP status is not checked; a body that parses as TResponse is

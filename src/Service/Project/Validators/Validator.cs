@@ -115,7 +115,7 @@ namespace Resto.Front.Api.ETimsFiscalPlugin.Service.Project.Validators
 		        {
 			        PluginLog.DebugError(_log, $"{propertyName} {_logNullMessage}");
 
-			        stringBuilder.Append($"{propertyName}  {Language.IsNullOrEmpty}");
+			        stringBuilder.AppendLine($"{propertyName}  {Language.IsNullOrEmpty}");
 		        }
 	        }
 
